@@ -228,6 +228,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
             if (auth.Auth == false)
             {
                 Application.Exit();
+                return;
             }
 
             // ツールチップ

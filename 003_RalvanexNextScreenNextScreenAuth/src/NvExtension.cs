@@ -1,5 +1,3 @@
-using Ralvanex.FnXml;
-
 namespace Ralvanex.NextScreen.NextScreenAuthor {
     public class NvExtension
      {

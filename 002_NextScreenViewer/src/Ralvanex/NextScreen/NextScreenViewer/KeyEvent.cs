@@ -7,7 +7,6 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Windows.Forms;
-using NsAssist;
 
 namespace Ralvanex.NextScreen.NextScreenViewer
 {

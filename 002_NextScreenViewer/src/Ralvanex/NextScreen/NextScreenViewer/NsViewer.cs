@@ -646,7 +646,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 						screen[i].FdseStarted = false;
 					}
 				}
-				else if (screen[i].type == "zanseki")
+				else if (screen[i].type == "zanseki" || screen[i].type == "web")
 				{
 					this.Invoke(new Del(delegate() {
 						((Form)screen[i].NvHandle).TopMost = config.BasicSpec.TopMost;
@@ -1209,6 +1209,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					else if (this.screen[i].type == "zanseki")
 					{
 						this.CreateZansekiScreen(i);
+					}
+					else if (this.screen[i].type == "web")
+					{
+						this.CreateWebScreen(i);
 					}
 				}
 			}
