@@ -128,9 +128,11 @@ public class ViewerConfigTests
 		using (ViewerConfig form = OpenWithSettings())
 		{
 			Control<NumericUpDown>(form, "numericUpDown_Port").Value = 2000;
-			form.Show();
+			bool closed = false;
+			form.FormClosed += delegate { closed = true; };
+			IntPtr handle = form.Handle;
 			TestSupport.Call(form, "button_Cancel_Click", null, EventArgs.Empty);
-			Assert.True(form.IsDisposed);
+			Assert.True(closed);
 		}
 		Config saved = new Config();
 		saved.GetConfigAll();
