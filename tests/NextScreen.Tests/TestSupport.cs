@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using Ralvanex.NextScreen;
+using Ralvanex.NextScreen.NextScreenViewer;
 using System.Windows.Forms;
 
 /// <summary>
@@ -40,6 +43,27 @@ static class TestSupport
 				Directory.Delete(path, true);
 			}
 		}
+	}
+
+	/// <summary>
+	/// An NsViewer made without its constructor (whose licence check ends the process), with the
+	/// fields its constructor would set from the settings file.
+	/// </summary>
+	public static NsViewer Viewer()
+	{
+		NsViewer viewer = (NsViewer)FormatterServices.GetUninitializedObject(typeof(NsViewer));
+		GC.SuppressFinalize(viewer);
+		// Its window part is made by Form's own constructor, so the screens can be owned by it.
+		typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(viewer, null);
+		Config config = new Config();
+		config.GetConfigAll();
+		Set(viewer, "config", config);
+		Set(viewer, "log", new NsLog(Path.Combine(config.DataDir, "Log", "Viewer", "ViewerLog.txt"), 30));
+		Set(viewer, "currentStageFile", "");
+		Set(viewer, "previewStageName", "");
+		Set(viewer, "stageStatus", "stopped");
+		Call(viewer, "GetConfig");
+		return viewer;
 	}
 
 	public static object Call(object target, string name, params object[] args)
