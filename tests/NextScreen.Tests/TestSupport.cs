@@ -66,6 +66,18 @@ static class TestSupport
 		return viewer;
 	}
 
+	/// <summary>Pumps window messages until done() holds or ms pass; returns done().</summary>
+	public static bool WaitFor(Func<bool> done, int ms)
+	{
+		int end = Environment.TickCount + ms;
+		while (!done() && Environment.TickCount - end < 0)
+		{
+			Application.DoEvents();
+			System.Threading.Thread.Sleep(10);
+		}
+		return done();
+	}
+
 	public static object Call(object target, string name, params object[] args)
 	{
 		Type type = target as Type ?? target.GetType();

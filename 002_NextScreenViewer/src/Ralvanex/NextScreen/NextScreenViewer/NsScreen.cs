@@ -51,6 +51,14 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			set { isCorrectWindowPosition = value; }
 		}
 
+		public NsScreen()
+		{
+			// スクリーンの大きさはステージのピクセル通りで、フォントで拡大縮小しない。
+#pragma warning disable 618
+			this.AutoScale = false;
+#pragma warning restore 618
+		}
+
 		/// <summary>
 		/// 枠なしのスクリーンウインドウにする
 		/// </summary>
