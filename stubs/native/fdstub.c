@@ -5,7 +5,8 @@
  *   NAME -c COMMAND [-i ID] ...  prints the reply (GetStatus: "[-1]:<hex window>", then the result
  *                                "0"); Quit asks the screen with that id to end.
  *   NAME ...                     stays up until NAME[.ID].ctl appears beside it (or it is ended);
- *                                FdProxyConfig ends at once.
+ *                                FdProxyConfig ends at once. FdScheduler's -c names the settings
+ *                                file, not a command.
  */
 #include <stdio.h>
 #include <string.h>
@@ -54,7 +55,7 @@ int main(int argc, char **argv)
 		fclose(f);
 	}
 
-	if (command) {
+	if (command && strcmp(name, "FdScheduler") != 0) {
 		if (strcmp(command, "GetStatus") == 0)
 			printf("[-1]:%X\r\n", (unsigned int)getpid());
 		if (strcmp(command, "Quit") == 0) {

@@ -100,6 +100,9 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			});
 		}
 
+		/// <summary>
+		/// スクリーンの種類のプログラム。同期はテロップスクリーンへ、ウインドウは FdProcMon へ送る。
+		/// </summary>
 		public static string GetFdseExecPath(string folder, ScreenTypes screenType)
 		{
 			string name;
@@ -109,6 +112,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					name = "FdseMulti.exe";
 					break;
 				case ScreenTypes.Telop:
+				case ScreenTypes.Sync:
 					name = "FdseTelop.exe";
 					break;
 				default:
