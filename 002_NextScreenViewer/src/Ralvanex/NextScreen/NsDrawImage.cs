@@ -27,8 +27,6 @@ namespace Ralvanex.NextScreen
 		private Image prevImage;
 		private Image image;
 		private Image nextImage;
-		private TransInTypes inType;
-		private TransOutTypes outType;
 		private double inTime;
 		private double showTime;
 		private double outTime;
@@ -53,8 +51,6 @@ namespace Ralvanex.NextScreen
 			this.prevImage = Load(prevFile);
 			this.image = Load(file);
 			this.nextImage = Load(nextFile);
-			this.inType = inType;
-			this.outType = outType;
 			this.inTime = Enum.IsDefined(typeof(TransInTypes), inType) ? inTime : 0;
 			this.outTime = Enum.IsDefined(typeof(TransOutTypes), outType) ? outTime : 0;
 			this.showTime = showTime;
