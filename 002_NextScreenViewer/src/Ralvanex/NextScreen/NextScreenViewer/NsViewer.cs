@@ -1428,6 +1428,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			}
 
 			log.Write(NsLog.Types.Information, "Viewerを終了しました。");
+			this.Closing -= new System.ComponentModel.CancelEventHandler(this.NextScreen_Closing);
 			Application.Exit();
 		}
 
