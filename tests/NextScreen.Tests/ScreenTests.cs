@@ -45,7 +45,7 @@ public class ScreenTests
 		MultiScreen screen = new MultiScreen();
 		screen.Contents = contents;
 		screen.SetScreenPosition(20, 20);
-		screen.SetScreenSize(64, 48);
+		screen.SetScreenSize(400, 300);
 		screen.SetVRefresh(NsViewer.GetVRefresh());
 		screen.Log = new NsLog(Path.Combine(TestSupport.ProgramFolder, "screen.log"), 30);
 		IntPtr handle = screen.Handle;
@@ -92,7 +92,7 @@ public class ScreenTests
 				using (Bitmap shot = new Bitmap(1, 1))
 				using (Graphics g = Graphics.FromImage(shot))
 				{
-					g.CopyFromScreen(screen.PointToScreen(new Point(30, 20)), Point.Empty, new Size(1, 1));
+					g.CopyFromScreen(screen.PointToScreen(new Point(390, 290)), Point.Empty, new Size(1, 1));
 					blue = shot.GetPixel(0, 0);
 				}
 			}
@@ -162,7 +162,8 @@ public class ScreenTests
 		Screen[] screens = TestSupport.Get<Screen[]>(viewer, "screen");
 		WebScreen web = Assert.IsType<WebScreen>(screens[0].NvHandle);
 		Assert.True(web.Visible);
-		Assert.Equal(new Size(200, 100), web.Size);
+		Assert.Equal(new Rectangle(viewer.Left + 10, viewer.Top + 20, 200, 100), web.Bounds);
+		Assert.Equal(FormBorderStyle.None, web.FormBorderStyle);
 		AxWebBrowser browser = TestSupport.Get<AxWebBrowser>(web, "axWebBrowser");
 		Assert.True(TestSupport.WaitFor(() => browser.LocationURL != null, 2000));
 		Assert.Equal(Application.StartupPath + "\\NextScreenWeb.html", browser.LocationURL);

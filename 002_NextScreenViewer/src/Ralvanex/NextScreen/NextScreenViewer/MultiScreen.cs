@@ -928,6 +928,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 		public override void SetScreenSize(int width, int height)
 		{
 			base.SetScreenSize (width, height);
+			this.pictureBox1.Size = new System.Drawing.Size(width, height);
 			this.webBrowser1.Size = new System.Drawing.Size(width, height);
 			this.axWMPlayer1.Size = new System.Drawing.Size(width, height);
 			this.axWMPlayer1.stretchToFit = true;

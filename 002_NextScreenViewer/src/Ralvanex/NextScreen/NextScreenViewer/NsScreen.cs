@@ -57,16 +57,14 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 #pragma warning disable 618
 			this.AutoScale = false;
 #pragma warning restore 618
-		}
-
-		/// <summary>
-		/// 枠なしのスクリーンウインドウにする
-		/// </summary>
-		protected virtual void InitializeComponent()
-		{
+			// 枠なしのスクリーンウインドウにする
 			this.FormBorderStyle = FormBorderStyle.None;
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.Manual;
+		}
+
+		protected virtual void InitializeComponent()
+		{
 		}
 
 		/// <summary>
