@@ -129,6 +129,10 @@ public class FdseTests
 			FdseBridge bridge = new FdseBridge("s.xml", FdseBridge.ScreenTypes.Window, -1, "1a");
 			string output = null;
 			Assert.False(bridge.SendCommandToScreen(FdseBridge.Commands.GetStatus, ref output));
+			// With no window handle in time, the stage runs without attaching the window.
+			NsViewer viewer = TestSupport.Viewer();
+			TestSupport.Call(viewer, "SyncFdScreen");
+			Assert.Equal("running", viewer.Status);
 
 			File.WriteAllText(monitor, "#!/bin/sh\nprintf '[-1]:1A\\r\\n0\\r\\n-3\\r\\n'\n");
 			Process.Start("chmod", "+x " + monitor).WaitForExit();

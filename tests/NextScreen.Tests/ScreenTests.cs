@@ -112,6 +112,19 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void PlaybackErrorIsLoggedAsItEndsTheScreensThread()
+	{
+		MultiScreen screen = Multi(Entry("web", "http://[bad", 1));
+		screen.Show();
+		screen.Start();
+		System.Threading.Thread worker = TestSupport.Get<System.Threading.Thread>(screen, "thread");
+		Assert.True(TestSupport.WaitFor(() => !worker.IsAlive, 3000));
+		Assert.Contains("マルチスクリーンの再生でエラーが発生したため、再生を停止しました。Invalid URI",
+			File.ReadAllText(Path.Combine(TestSupport.ProgramFolder, "screen.log")));
+		screen.Close();
+	}
+
+	[Fact]
 	public void WebEntryWithTransitionOpensItsWrittenPageAndDeletesItAfterwards()
 	{
 		string page = Path.Combine(TestSupport.ProgramFolder, "page.html");
@@ -194,7 +207,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void FadeFramesAtStartMiddleAndEndAndUnknownTransitionDrawsNone()
+	public void FadeFramesAtStartMiddleAndEndUnknownTransitionDrawsNoneAndRepaintRunsBesideDrawing()
 	{
 		string red = Image("red.png", Color.Red);
 		string blue = Image("blue.png", Color.Blue);
@@ -225,6 +238,30 @@ public class ScreenTests
 			Assert.Equal(Color.Blue.ToArgb(), target.GetPixel(4, 4).ToArgb());
 			TestSupport.WaitFor(() => false, 400);
 			Assert.False(image.DoDraw(false));
+
+			// The screen's thread draws each frame while the window thread repaints (Paint).
+			image.Init(red, blue, "", NsDrawImage.TransInTypes.FadeIn, NsDrawImage.TransOutTypes.FadeOut, 1, 1, 1, g, new Rectangle(0, 0, 8, 8));
+			Exception error = null;
+			System.Threading.Thread screenThread = new System.Threading.Thread(() =>
+			{
+				try
+				{
+					for (int i = 0; i < 300; i++)
+					{
+						image.DoDraw(false);
+					}
+				}
+				catch (Exception ex)
+				{
+					error = ex;
+				}
+			});
+			screenThread.Start();
+			while (screenThread.IsAlive)
+			{
+				image.DoDraw(true);
+			}
+			Assert.Null(error);
 		}
 	}
 

@@ -50,7 +50,10 @@ public class ServerTests
 		string clientSide = TestSupport.Get<TextBox>(viewer.server, "textBoxClientMessage").Text;
 		Assert.StartsWith("ServerStart...Port:12345\nNot Connect.\nWelcome to NextScreen Server\nOK. Ready.\nrunning\n", server.Replace("\r\n", "\n"));
 		Assert.StartsWith("stopstage\nhello\nconnect\nstatus\n", clientSide.Replace("\r\n", "\n"));
-		TestSupport.Set(viewer.server, "threadFlag", false);
+
+		// Disposing the server waits until its polling thread has ended.
+		viewer.server.Dispose();
+		Assert.False(TestSupport.Get<System.Threading.Thread>(viewer.server, "threadHandle").IsAlive);
 	}
 
 	[Fact]

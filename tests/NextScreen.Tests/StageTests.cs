@@ -15,6 +15,7 @@ public class StageTests
       <screen id="""" type=""other"" x-position=""0"" y-position=""0"" z-index=""2"" width=""10"" height=""10"" />
     </layout>
     <contents>
+      <screen id=""none"" />
       <screen id=""m"">
         <object type=""image"" uri=""image\a.png"" />
         <object type=""web"" uri=""web\p.html"" sync=""true"" transInType=""FadeIn"" transInTime=""1.5"" showTime=""8"" offsetX=""-10"" detectPlaying=""FALSE""

@@ -97,6 +97,14 @@ public class UploadTests
 		TestSupport.Set(viewer, "uploadForceFlag", true);
 		Assert.True((bool)TestSupport.Call(viewer, "UpdateStage"));
 		Assert.Equal("upload", File.ReadAllText(Path.Combine(data, "image", "older.png")));
+
+		// A status file that cannot be written fails the update, and the viewer leaves copying.
+		File.Delete(Path.Combine(upload, "status"));
+		Directory.CreateDirectory(Path.Combine(upload, "status"));
+		TestSupport.Call(viewer, "UpdateStage");
+		Assert.Equal(UploadStatus.None, TestSupport.Get<UploadStatus>(viewer, "uploadStatus"));
+		Assert.Equal("stopped", viewer.Status);
+		Assert.Contains("アップロードされたコンテンツの適用に失敗しました。", File.ReadAllText(Path.Combine(data, "Log", "Viewer", "ViewerLog.txt")));
 	}
 
 	[Fact]

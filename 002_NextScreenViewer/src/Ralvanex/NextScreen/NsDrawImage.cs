@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Ralvanex.NextScreen.NextScreenViewer;
 using Ralvanex.Utilites;
 
@@ -9,7 +10,8 @@ namespace Ralvanex.NextScreen
 {
 	/// <summary>
 	/// 静止画像を、前の画像からの入りと次の画像への出の切り替え効果を付けて描く。
-	/// DoDraw はその時刻のフレームを描く。
+	/// DoDraw はその時刻のフレームを描く。スクリーンのスレッドと再描画 (UI スレッド) が
+	/// 同じものを使うので、Init と DoDraw は一度に一つずつ動く。
 	/// </summary>
 	public class NsDrawImage
 	{
@@ -45,6 +47,7 @@ namespace Ralvanex.NextScreen
 			this.log = log;
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void Init(string prevFile, string file, string nextFile, TransInTypes inType, TransOutTypes outType,
 			double inTime, double showTime, double outTime, Graphics g, Rectangle area)
 		{
@@ -91,6 +94,7 @@ namespace Ralvanex.NextScreen
 		/// <summary>
 		/// 今のフレームを描く。redraw なら今のフレームを描き直す。時間が過ぎたら false。
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public bool DoDraw(bool redraw)
 		{
 			double elapsed = (Environment.TickCount - startTick) / 1000.0;

@@ -145,8 +145,11 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 		protected override void Dispose(bool disposing)
 		{
 			threadFlag = false;
-			while ((threadHandle.ThreadState & System.Threading.ThreadState.Aborted) != 0)
+			// Waits for the polling thread to end, unless it is the one disposing (quitNextScreen).
+			// DoEvents lets through the Invoke calls that it may be waiting on.
+			while (threadHandle != System.Threading.Thread.CurrentThread && threadHandle.IsAlive)
 			{
+				Application.DoEvents();
 				System.Threading.Thread.Sleep(500);
 			}
 

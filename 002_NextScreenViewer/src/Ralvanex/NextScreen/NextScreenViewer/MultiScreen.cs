@@ -181,7 +181,8 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 						components.Dispose();
 					};
 				}
-				this.Invoke(d2);
+				try{this.Invoke(d2);}
+				catch{}
 			}
 			try{base.Dispose( disposing );}
 			catch{}
@@ -288,8 +289,8 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			try
 			{
 				// Each pass handles only the entry at contentsIndex; the handlers advance the
-				// index themselves when their item ends. An empty playlist throws here and the
-				// catch ends the thread.
+				// index themselves when their item ends. An empty playlist throws here, and the
+				// catch logs the error and ends the thread.
 				do
 				{
 					/// コンテンツ毎の処理
@@ -316,7 +317,11 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					Thread.Sleep(mainThreadSleep);
 				}while (base.ThreadFlag);
 			}
-			catch {}
+			catch (ThreadAbortException) {}
+			catch (Exception ex)
+			{
+				base.log.Write(NsLog.Types.Error, "マルチスクリーンの再生でエラーが発生したため、再生を停止しました。" + ex.Message);
+			}
 		}
 
 		/// <summary>

@@ -818,8 +818,12 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			}
 
 			// The handle arrives as hexadecimal text. For example, "1A2B" becomes 6699.
-			Int64 winHandle = Convert.ToInt64(strWnd, 16);
-			this.AttatchThisWindow(winHandle);
+			// Without an answer in time there is no handle, and the window is not attached.
+			if (strWnd != string.Empty)
+			{
+				Int64 winHandle = Convert.ToInt64(strWnd, 16);
+				this.AttatchThisWindow(winHandle);
+			}
 
 			this.HideCoverScreen();
 
@@ -1236,7 +1240,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				this._FdProcMonProcess = Process.Start(psi);
 				_FdProcMonProcess.WaitForInputIdle();
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				log.Write(NsLog.Types.Error, "FdProcMonの起動に失敗しました。" + ex.Message);
+			}
 		}
 
 		private void StartFdScreen()
@@ -1319,7 +1326,8 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					string scrOffsetXStr = string.Empty;
 					string scrOffsetYStr = string.Empty;
 
-					pathNavigator.MoveToFirstChild();
+					// A screen with no objects has no children; the loop goes on to the next screen.
+					if (!pathNavigator.MoveToFirstChild()) continue;
 					do
 					{
 						if (pathNavigator.Name == "object")
@@ -2078,12 +2086,14 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				try
 				{
 					FileStream strmBackImage = new FileStream(backgroundImageFile, FileMode.Open);
-					Image imgBackImage = Image.FromStream(strmBackImage, true, true);	//背景イメージを作成
-					strmBackImage.Close();
+					Image imgBackImage;
+					try { imgBackImage = Image.FromStream(strmBackImage, true, true); }	//背景イメージを作成
+					finally { strmBackImage.Close(); }
 
 					bitmapBG = new Bitmap(bgRectangle.Width, bgRectangle.Height);
 					Graphics g = Graphics.FromImage(bitmapBG);
 					g.DrawImage(imgBackImage, bgRectangle);						//背景を書く
+					imgBackImage.Dispose();
 
 					g.Dispose();
 
@@ -2482,7 +2492,8 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				}
 				catch
 				{
-					return false;
+					// The outer catch reports the failure and the stage starts again.
+					throw;
 				}
 				finally
 				{
@@ -2794,7 +2805,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					if (this.IsPositionCorrect)
 					{
 						this.IsPositionCorrect = false;
-						this.Location = new Point(this.stage.X, this.stage.Y);
+						this.Location = new Point(this.correctPositionX, this.correctPositionY);
 						this.IsPositionCorrect = true;
 					}
 				}
