@@ -133,7 +133,8 @@ public class ScreenTests
 		screen.Show();
 		screen.Start();
 
-		Assert.True(TestSupport.WaitFor(() => TestSupport.Get<WebTransition>(screen, "webTrans") != null, 3000));
+		// The page is written just after webTrans is set.
+		Assert.True(TestSupport.WaitFor(() => { WebTransition t = TestSupport.Get<WebTransition>(screen, "webTrans"); return t != null && t.TransFilePath != null; }, 3000));
 		WebTransition first = TestSupport.Get<WebTransition>(screen, "webTrans");
 		Assert.True(first.IsInitialized);
 		string html = File.ReadAllText(first.TransFilePath);
