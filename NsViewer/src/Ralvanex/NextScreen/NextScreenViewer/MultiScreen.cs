@@ -120,36 +120,24 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			Del da12 = null;
-			Del da13 = null;
-			Del d2 = null;
-
 			// Stops the loop first so the worker does not drive controls while they are being torn
 			// down.
 			base.ThreadFlag = false;
 			base.mainThreadSleep = 0;
 			try
 			{
-				if (da12 == null)
+				this.Invoke(new Del(delegate()
 				{
-					da12 = delegate()
-					{
-						this.axWMPlayer1.Ctlcontrols.stop();
-					};
-				}
-				this.Invoke(da12);
+					this.axWMPlayer1.Ctlcontrols.stop();
+				}));
 			}
 			catch{}
 			try
 			{
-				if (da13 == null)
+				this.Invoke(new Del(delegate()
 				{
-					da13 = delegate()
-					{
-						this.axFlash1.Stop();
-					};
-				}
-				this.Invoke(da13);
+					this.axFlash1.Stop();
+				}));
 			}
 			catch{}
 			try
@@ -174,14 +162,13 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			}
 			if( components != null )
 			{
-				if (d2 == null)
+				try
 				{
-					d2 = delegate()
+					this.Invoke(new Del(delegate()
 					{
 						components.Dispose();
-					};
+					}));
 				}
-				try{this.Invoke(d2);}
 				catch{}
 			}
 			try{base.Dispose( disposing );}
@@ -330,8 +317,6 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 		private void PlayMovie()
 		{
 			Int64 pState;
-			Del d4 = null;
-			Del d5 = null;
 			AxWindowsMediaPlayer mPlayer = this.axWMPlayer1;
 
 			// If the player cannot be queried, this tick is skipped and retried on the next pass.
@@ -353,14 +338,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					mPlayer.settings.mute = true;
 					mPlayer.Ctlcontrols.play();
 
-					if (d4 == null)
+					this.Invoke(new Del(delegate()
 					{
-						d4 = delegate()
-						{
-							mPlayer.Visible = false;
-						};
-					}
-					this.Invoke(d4);
+						mPlayer.Visible = false;
+					}));
 
 					syncingFlag = true;
 				}
@@ -379,14 +360,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					mPlayer.settings.mute = false;
 					mPlayer.Ctlcontrols.play();
 
-					if (d5 == null)
+					this.Invoke(new Del(delegate()
 					{
-						d5 = delegate()
-						{
-							mPlayer.Visible = true;
-						};
-					}
-					this.Invoke(d5);
+						mPlayer.Visible = true;
+					}));
 					base.status = "playing";
 					movieStatus = ContentsStatus.Playing;
 				}
@@ -421,20 +398,13 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			int now;
 			int fTimeWait;
 			int nextIndex;
-			Del d6 = null;
-			Del d7 = null;
-			Del d8 = null;
 
 			if (base.sync)
 			{
-				if (d6 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d6 = delegate()
-					{
-						this.pictureBox1.Visible = false;
-					};
-				}
-				this.Invoke(d6);
+					this.pictureBox1.Visible = false;
+				}));
 
 				base.status = "paused";
 				return;
@@ -452,14 +422,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				imageStatus = ContentsStatus.Playing;
 				InitImage(true);
 
-				if (d7 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d7 = delegate()
-					{
-						this.pictureBox1.Visible = true;
-					};
-				}
-				this.Invoke(d7);
+					this.pictureBox1.Visible = true;
+				}));
 			}
 			else
 			{
@@ -494,14 +460,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					imageStatus = ContentsStatus.Stopped;
 					ImagePlaying = false;
 
-					if (d8 == null)
+					this.Invoke(new Del(delegate()
 					{
-						d8 = delegate()
-						{
-							this.pictureBox1.Visible = false;
-						};
-					}
-					this.Invoke(d8);
+						this.pictureBox1.Visible = false;
+					}));
 					contentsIndex = NextIndex(contentsIndex);
 				}
 			}
@@ -656,9 +618,6 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 		private void PlayFlash()
 		{
 			int prevContentsIndex; 
-			Del d9 = null;
-			Del d10 = null;
-			Del d11 = null;
 
 			if (base.sync)
 			{
@@ -681,14 +640,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				axFlash1.Movie = contents[contentsIndex].uri;
 				axFlash1.Loop = false;
 				axFlash1.Play();
-				if (d9 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d9 = delegate()
-					{
-						axFlash1.Visible = true;
-					};
-				}
-				this.Invoke(d9);
+					axFlash1.Visible = true;
+				}));
 				flashStatus = ContentsStatus.Playing;
 
 				if (flashDetectPlayng)
@@ -729,26 +684,18 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				{
 					if (contents[contentsIndex].uri != contents[prevContentsIndex].uri)
 					{
-						if (d10 == null)
+						this.Invoke(new Del(delegate()
 						{
-							d10 = delegate()
-							{
-								axFlash1.Visible = false;
-							};
-						}
-						this.Invoke(d10);
+							axFlash1.Visible = false;
+						}));
 					}
 				}
 				else
 				{
-					if (d11 == null)
+					this.Invoke(new Del(delegate()
 					{
-						d11 = delegate()
-						{
-							axFlash1.Visible = false;
-						};
-					}
-					this.Invoke(d11);
+						axFlash1.Visible = false;
+					}));
 				}
 
 				// Loading blank.swf from the program folder clears the control for the next clip.
@@ -764,24 +711,16 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			int offsetY;
 			string uri;
 			int nextIndex;
-			Del d12 = null;
-			Del d13 = null;
-			Del d14 = null;
-			Del d15 = null;
 
 			offsetX = contents[contentsIndex].offsetX;
 			offsetY = contents[contentsIndex].offsetY;
 			
 			if (base.sync)
 			{
-				if (d12 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d12 = delegate()
-					{
-						this.webBrowser1.Visible = false;
-					};
-				}
-				this.Invoke(d12);
+					this.webBrowser1.Visible = false;
+				}));
 
 				base.status = "paused";
 				return;
@@ -797,14 +736,10 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				webShowTime.WaitTick = (int)(contents[contentsIndex].showTime * 1000);
 				this.MoveBrowserPosition(offsetX, offsetY);
 
-				if (d13 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d13 = delegate()
-					{
-						this.webBrowser1.Visible = true;
-					};
-				}
-				this.Invoke(d13);
+					this.webBrowser1.Visible = true;
+				}));
 			}
 
 			// A web page with showTime 0 stays on screen and never advances.
@@ -832,25 +767,17 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				webShowTime.WaitTick = (int)(contents[contentsIndex].showTime * 1000);
 				this.MoveBrowserPosition(contents[contentsIndex].offsetX, contents[contentsIndex].offsetY);
 					
-				if (d14 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d14 = delegate()
-					{
-						this.webBrowser1.Visible = true;
-					};
-				}
-				this.Invoke(d14);
+					this.webBrowser1.Visible = true;
+				}));
 			}
 			else
 			{
-				if (d15 == null)
+				this.Invoke(new Del(delegate()
 				{
-					d15 = delegate()
-					{
-						this.webBrowser1.Visible = false;
-					};
-				}
-				this.Invoke(d15);
+					this.webBrowser1.Visible = false;
+				}));
 				webStatus = ContentsStatus.Stopped;
 				contentsIndex = NextIndex(contentsIndex);
 				webTrans.DeleteFile();
