@@ -622,9 +622,9 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					{
 						screen[i].NvHandle.sync = true;
 						this.Invoke(new Del(delegate() {
-							((Form)screen[i].NvHandle).TopMost = config.BasicSpec.TopMost;
+							screen[i].NvHandle.TopMost = config.BasicSpec.TopMost;
 							screen[i].NvHandle.IsCorrectWindowPosition = config.BasicSpec.CorrectScreenPosition;
-							((Control)screen[i].NvHandle).Show();
+							screen[i].NvHandle.Show();
 						}));
 						screen[i].NvHandle.Start();
 					}
@@ -649,9 +649,9 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				else if (screen[i].type == "zanseki" || screen[i].type == "web")
 				{
 					this.Invoke(new Del(delegate() {
-						((Form)screen[i].NvHandle).TopMost = config.BasicSpec.TopMost;
+						screen[i].NvHandle.TopMost = config.BasicSpec.TopMost;
 						screen[i].NvHandle.IsCorrectWindowPosition = config.BasicSpec.CorrectScreenPosition;
-						((Control)screen[i].NvHandle).Show();
+						screen[i].NvHandle.Show();
 					}));
 					screen[i].NvHandle.Start();
 				}
@@ -726,7 +726,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					{
 						screen[i].NvHandle.sync = false;
 						this.Invoke(new Del(delegate() {
-							((Control)screen[i].NvHandle).Show();
+							screen[i].NvHandle.Show();
 						}));
 					}
 					else
@@ -992,7 +992,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			else
 			{
 				hrRef = new HandleRef(screen[num].NvHandle, screen[num].Hwnd);
-				IntPtr handle = (IntPtr)(screen[num - 1].Hwnd);
+				IntPtr handle = screen[num - 1].Hwnd;
 				WinUser.SetWindowLongPtr(hrRef, -8, handle);
 			}
 
@@ -1010,7 +1010,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				screen[num].NvHandle.SetScreenSize(screen[num].width, screen[num].height);
 				screen[num].NvHandle.Log = this.log;
 				screen[num].NvHandle.SetVRefresh(this.vRefresh);
-				screen[num].Hwnd = ((Control)(screen[num].NvHandle)).Handle;
+				screen[num].Hwnd = screen[num].NvHandle.Handle;
 				screen[num].IsFdseScreen = false;
 			}
 			else
@@ -1029,7 +1029,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			else
 				{
 				HandleRef hrRef = new HandleRef(screen[num].NvHandle,screen[num].Hwnd);
-					IntPtr handle = (IntPtr) (screen[num -1].Hwnd);
+					IntPtr handle = screen[num -1].Hwnd;
 					WinUser.SetWindowLongPtr(hrRef, -8, handle);
 			}
 
@@ -1050,15 +1050,15 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			screen[num].NvHandle = new WebScreen();
 			if (0 >= num)
 			{
-				this.AddOwnedForm((Form)screen[num].NvHandle);
+				this.AddOwnedForm(screen[num].NvHandle);
 			}
 			else
 			{
-				((Form)screen[num - 1].NvHandle).AddOwnedForm((Form)screen[num].NvHandle);
+				screen[num - 1].NvHandle.AddOwnedForm(screen[num].NvHandle);
 			}
-			((Form)screen[num].NvHandle).Location = new Point(this.Left + screen[num].x, this.Top + screen[num].y);
-			((Control)screen[num].NvHandle).Width = screen[num].width;
-			((Control)screen[num].NvHandle).Height = screen[num].height;
+			screen[num].NvHandle.Location = new Point(this.Left + screen[num].x, this.Top + screen[num].y);
+			screen[num].NvHandle.Width = screen[num].width;
+			screen[num].NvHandle.Height = screen[num].height;
 			screen[num].NvHandle.Contents = screen[num].contents;
 		}
 
@@ -1975,7 +1975,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 						else {
 							this.screen[i].NvHandle.Stop();
 							this.Invoke(new Del(delegate() {
-								((Control)this.screen[i].NvHandle).Hide();
+								this.screen[i].NvHandle.Hide();
 							}));
 						}
 					}
@@ -1983,7 +1983,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					{
 						this.screen[i].NvHandle.Stop();
 						this.Invoke(new Del(delegate() {
-							((Control)this.screen[i].NvHandle).Hide();
+							this.screen[i].NvHandle.Hide();
 						}));
 					}
 
@@ -2022,7 +2022,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 						{
 							this.Invoke(new Del(delegate()
 							{
-								((Form)this.screen[i].NvHandle).Close();
+								this.screen[i].NvHandle.Close();
 							}));
 						}
 					}
@@ -2032,7 +2032,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 						{
 							this.Invoke(new Del(delegate()
 							{
-								((Form)this.screen[i].NvHandle).Close();
+								this.screen[i].NvHandle.Close();
 							}));
 						}
 						catch
@@ -2114,11 +2114,11 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					g.Clear(Color.Black);
 					string strLogo = "NextScreen";
 					SizeF size = g.MeasureString(strLogo, fnt);
-					float fposX = (float)(bgRectangle.Width - size.Width);
+					float fposX = bgRectangle.Width - size.Width;
 					// The logo is centred. For example, an 800 px width with 300 px of text gives
 					// x = 250.
 					fposX = fposX == 0 ? 0f : fposX / 2;
-					float fposY = (float)(bgRectangle.Height - size.Height);
+					float fposY = bgRectangle.Height - size.Height;
 					fposY = fposY == 0 ? 0 : fposY / 2;
 					PointF pos = new PointF(fposX, fposY);
 

@@ -70,7 +70,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			object flags = null;
 			object target = null;
 			object postData = null;
-			object packageFile = (object) strURL;
+			object packageFile = strURL;
 			this.axWebBrowser.Navigate2 (ref packageFile, ref postData, ref postData, ref target, ref flags);
 		}
 	}
