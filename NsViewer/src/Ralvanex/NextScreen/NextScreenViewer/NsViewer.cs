@@ -482,20 +482,17 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 							}
 							catch (Exception ex)
 							{
-								Exception ex_UsbUp = new Exception("リムーバブルメディアでのコンテンツ更新モジュールの起動に失敗しました。" + ex.Message);
-								throw ex_UsbUp;
+								throw new Exception("リムーバブルメディアでのコンテンツ更新モジュールの起動に失敗しました。" + ex.Message);
 							}
 						}
 						else
 						{
-							Exception NonExist = new Exception("リムーバブルメディアでのコンテンツ更新モジュールが見つかりません。");
-							throw NonExist;
+							throw new Exception("リムーバブルメディアでのコンテンツ更新モジュールが見つかりません。");
 						}
 					}
 					else
 					{
-						Exception NonExist = new Exception("リムーバブルメディアでのコンテンツ更新モジュールが見つかりません。");
-						throw NonExist;
+						throw new Exception("リムーバブルメディアでのコンテンツ更新モジュールが見つかりません。");
 					}
 				}
 				catch(Exception ex)
@@ -1162,7 +1159,6 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				if (pathNavigator.Name == "screen")
 				{
 					Screen scr = new Screen();
-					scr = new Screen();
 					scr.Hwnd = System.IntPtr.Zero;
 					scr.id = pathNavigator.GetAttribute("id", "");
 					scr.type = pathNavigator.GetAttribute("type", "");
@@ -2640,7 +2636,6 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 		{
 			foreach (string sourceFileFullPath in fileName)
 			{
-				string sourceDir_ = sourceFileFullPath;
 				// The destination is made by text replacement of the source root. For example,
 				// "U\image\a.png" becomes "D\image\a.png" when sourceDir is "U" and destDir is
 				// "D".
@@ -2648,7 +2643,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 
 				if (force)
 				{
-					this.NvCopyFile(sourceDir_, destDir_);
+					this.NvCopyFile(sourceFileFullPath, destDir_);
 				}
 				else
 				{
@@ -2656,16 +2651,16 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					// is newer.
 					if (File.Exists(destDir_))
 					{
-						DateTime SourceLWT = File.GetLastWriteTime(sourceDir_);
+						DateTime SourceLWT = File.GetLastWriteTime(sourceFileFullPath);
 						DateTime DestLWT = File.GetLastWriteTime(destDir_);
 						if (SourceLWT > DestLWT)
 						{
-							this.NvCopyFile(sourceDir_, destDir_);
+							this.NvCopyFile(sourceFileFullPath, destDir_);
 						}
 					}
 					else
 					{
-						this.NvCopyFile(sourceDir_, destDir_);
+						this.NvCopyFile(sourceFileFullPath, destDir_);
 					}
 				}
 			}
