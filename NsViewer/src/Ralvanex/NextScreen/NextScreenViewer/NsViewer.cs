@@ -121,16 +121,16 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 
 			this.addon = addon;
 
-			Config A_config = new Config();
-			A_config.GetConfigAll();
-			config = A_config;
+			Config conf = new Config();
+			conf.GetConfigAll();
+			config = conf;
 
-			if (File.Exists(A_config.DataDir + @"\stage\" + previewStageName))
+			if (File.Exists(conf.DataDir + @"\stage\" + previewStageName))
 			{
 				previewModeFlag = true;
 			}
 
-			logFile = A_config.DataDir + @"\Log\Viewer\ViewerLog.txt";
+			logFile = conf.DataDir + @"\Log\Viewer\ViewerLog.txt";
 			try
 			{
 				log = new NsLog(logFile, 30);
@@ -140,14 +140,14 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				this.Dispose();
 			}
 
-			coverScreenFlag = !(A_config.BasicSpec.NotUseCoverScreen);
-			if (A_config.BasicSpec.Debug)
+			coverScreenFlag = !(conf.BasicSpec.NotUseCoverScreen);
+			if (conf.BasicSpec.Debug)
 			{
 				coverScreenFlag = false;
 			}
 
-			debugModeFlag = A_config.BasicSpec.Debug;
-			useOldDrawOnTelop = A_config.BasicSpec.UseOldDrawOnTelop;
+			debugModeFlag = conf.BasicSpec.Debug;
+			useOldDrawOnTelop = conf.BasicSpec.UseOldDrawOnTelop;
 
 			coverScreen = new CoverScreen("");
 			coverScreen.Owner = this;
@@ -158,13 +158,13 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			}
 
 			//起動時コンテンツリフレッシュ（アップロードフォルダからデータフォルダへコピー）
-			if (this.UploadCheck() || A_config.BasicSpec.AllwaysUpdateWhenStartUp)
+			if (this.UploadCheck() || conf.BasicSpec.AllwaysUpdateWhenStartUp)
 			{
 				//フォルダ内容チェック
-				if (this.UpdateCheck() || A_config.BasicSpec.AllwaysUpdateWhenStartUp)
+				if (this.UpdateCheck() || conf.BasicSpec.AllwaysUpdateWhenStartUp)
 				{
 					// A forced startup update overwrites every file, whatever its timestamp.
-					if (A_config.BasicSpec.AllwaysUpdateWhenStartUp)
+					if (conf.BasicSpec.AllwaysUpdateWhenStartUp)
 					{
 						uploadForceFlag = true;
 						copyContentsWhenStartUp = true;
@@ -194,7 +194,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 			this.dataDirectory = Directory.GetCurrentDirectory();
 			this.GetConfig();
 
-			if (!this.debugModeFlag && !A_config.BasicSpec.NotHideTaskBar)
+			if (!this.debugModeFlag && !conf.BasicSpec.NotHideTaskBar)
 			{
 				WinUser.HideTaskBar();
 			}
@@ -1354,17 +1354,17 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 							cont.detectPlaying = string.Compare(pathNavigator.GetAttribute("detectPlaying", ""), "false", true) == 0? false: true;
 							cont.offsetX = (scrOffsetXStr == "") ? 0 : int.Parse(scrOffsetXStr);
 							cont.offsetY = (scrOffsetYStr == "") ? 0 : int.Parse(scrOffsetYStr);
-							string temp1 = pathNavigator.GetAttribute("wait", "");
-							cont.wait = temp1 == "" ? 17 : int.Parse(temp1);
-							string temp2 = pathNavigator.GetAttribute("step", "");
-							cont.step = temp2 == "" ? 2 : int.Parse(temp2);
+							string scrWaitStr = pathNavigator.GetAttribute("wait", "");
+							cont.wait = scrWaitStr == "" ? 17 : int.Parse(scrWaitStr);
+							string scrStepStr = pathNavigator.GetAttribute("step", "");
+							cont.step = scrStepStr == "" ? 2 : int.Parse(scrStepStr);
 							cont.fontname = pathNavigator.GetAttribute("fontname", "");
-							string temp3 = pathNavigator.GetAttribute("fontsize", "");
-							cont.fontsize = temp3 == "" ? 30 : float.Parse(temp3);
-							string temp4 = pathNavigator.GetAttribute("fgcolor", "");
-							cont.fgcolor = temp4 == "" ? "#FFFFFF" : temp4;
-							string temp5 = pathNavigator.GetAttribute("bgcolor", "");
-							cont.bgcolor = temp5 == "" ? "#000000" : temp5;
+							string scrFontSizeStr = pathNavigator.GetAttribute("fontsize", "");
+							cont.fontsize = scrFontSizeStr == "" ? 30 : float.Parse(scrFontSizeStr);
+							string scrFgColorStr = pathNavigator.GetAttribute("fgcolor", "");
+							cont.fgcolor = scrFgColorStr == "" ? "#FFFFFF" : scrFgColorStr;
+							string scrBgColorStr = pathNavigator.GetAttribute("bgcolor", "");
+							cont.bgcolor = scrBgColorStr == "" ? "#000000" : scrBgColorStr;
 							cont.bold = pathNavigator.GetAttribute("bold", "") == "true" ? true : false;
 							cont.italic = pathNavigator.GetAttribute("italic", "") == "true" ? true : false;
 							cont.transparent = pathNavigator.GetAttribute("transparent", "") == "true" ? true : false;
@@ -1723,12 +1723,12 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 					string mPath = FdseBridge.GetFdseExecPath(Application.StartupPath, FdseBridge.ScreenTypes.Multi);
 					string tPath = FdseBridge.GetFdseExecPath(Application.StartupPath, FdseBridge.ScreenTypes.Telop);
 
-					Process[] mNum = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(mPath));
-					Process[] tNum = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(tPath));
+					Process[] mProcs = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(mPath));
+					Process[] tProcs = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(tPath));
 
 					// A count of running Fdse processes lower than the number of screens that hold
 					// a window handle means a screen process died. A higher count is accepted.
-					int currentFdseScrNum = mNum.Length + tNum.Length;
+					int currentFdseScrNum = mProcs.Length + tProcs.Length;
 					if (FdseScreenCount > currentFdseScrNum)
 					{
 						logMsg = "Fdseスクリーンプロセスが動作していません。";
@@ -2306,7 +2306,7 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				}
 			}
 
-			bool retFalse = false;
+			bool ready = false;
 			bool tResult = false;
 			using (StreamReader sr = new StreamReader(StatusFile))
 			{
@@ -2368,9 +2368,9 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				}
 				// The check returns true unless an upload is in progress or starting. The end,
 				// forced end and abort markers, as well as an empty file, all return true.
-				retFalse = !tResult;
+				ready = !tResult;
 			}
-			return retFalse;
+			return ready;
 
 		}
 
@@ -2639,28 +2639,28 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				// The destination is made by text replacement of the source root. For example,
 				// "U\image\a.png" becomes "D\image\a.png" when sourceDir is "U" and destDir is
 				// "D".
-				string destDir_ = sourceFileFullPath.Replace(sourceDir, destDir);
+				string destFileFullPath = sourceFileFullPath.Replace(sourceDir, destDir);
 
 				if (force)
 				{
-					this.NvCopyFile(sourceFileFullPath, destDir_);
+					this.NvCopyFile(sourceFileFullPath, destFileFullPath);
 				}
 				else
 				{
 					// Without force, a file is copied only when it is missing or the uploaded copy
 					// is newer.
-					if (File.Exists(destDir_))
+					if (File.Exists(destFileFullPath))
 					{
 						DateTime SourceLWT = File.GetLastWriteTime(sourceFileFullPath);
-						DateTime DestLWT = File.GetLastWriteTime(destDir_);
+						DateTime DestLWT = File.GetLastWriteTime(destFileFullPath);
 						if (SourceLWT > DestLWT)
 						{
-							this.NvCopyFile(sourceFileFullPath, destDir_);
+							this.NvCopyFile(sourceFileFullPath, destFileFullPath);
 						}
 					}
 					else
 					{
-						this.NvCopyFile(sourceFileFullPath, destDir_);
+						this.NvCopyFile(sourceFileFullPath, destFileFullPath);
 					}
 				}
 			}
