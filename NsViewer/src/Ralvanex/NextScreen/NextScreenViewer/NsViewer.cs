@@ -2879,9 +2879,8 @@ namespace Ralvanex.NextScreen.NextScreenViewer
 				return WinUser.CallNextHookEx(IntPtr.Zero, code, wParam, lParam);
 			}
 
-			// For WH_KEYBOARD, wParam is the virtual key code, and 27 is VK_ESCAPE. The viewer
-			// exits on this key.
-			if ((int)wParam == 27)
+			// For WH_KEYBOARD, wParam is the virtual key code. The viewer exits on ESC.
+			if ((int)wParam == (int)Keys.Escape)
 			{
 				//ESCキーが押されたら、強制終了する
 				log.Write(NsLog.Types.Notice, "停止キーを検出しました。Viewerの停止処理を開始します。");
